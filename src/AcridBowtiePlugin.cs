@@ -168,9 +168,9 @@ namespace AcridBowtie
             {
                 InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
                 InstanceLogger.LogWarning($"Field causing issue: {ex.Message}");
-                // Only the inner exception is logged here, because TryCatchThrow wraps each
-                // failure so that Message names the field and InnerException holds the real error.
-                InstanceLogger.LogError(ex.InnerException);
+                // TryCatchThrow wraps a field's failure so that Message names the field and
+                // InnerException holds the real error; any other error is logged as it is.
+                InstanceLogger.LogError(ex.InnerException ?? ex);
             }
         }
 
