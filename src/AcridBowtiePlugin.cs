@@ -37,7 +37,7 @@ namespace AcridBowtie
 
             // LoadStrings is hooked so the token is set again each time the language loads
             // strings.
-            HookEndpointManager.Add((MethodBase)typeof(Language).GetMethod("LoadStrings"), (Action<Action<Language>, Language>)LanguageLoadStrings);
+            HookEndpointManager.Add(typeof(Language).GetMethod("LoadStrings"), (Action<Action<Language>, Language>)LanguageLoadStrings);
             ReplaceShaders();
         }
 
@@ -73,12 +73,12 @@ namespace AcridBowtie
             MethodInfo RoR2_SkinDef_Awake = typeof(SkinDef).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic);
             // SkinDef.Awake is detoured to do nothing while the skin is built, so CreateInstance
             // does not run the game's own Awake on a SkinDef whose fields are still unset.
-            HookEndpointManager.Add((MethodBase)RoR2_SkinDef_Awake, (Action<Action<SkinDef>, SkinDef>)Nothing);
+            HookEndpointManager.Add(RoR2_SkinDef_Awake, (Action<Action<SkinDef>, SkinDef>)Nothing);
 
             AddCrocoBodyAcridBowtieSkinSkin();
 
             // The hook is removed straight after, so skins created later run their normal Awake.
-            HookEndpointManager.Remove((MethodBase)RoR2_SkinDef_Awake, (Action<Action<SkinDef>, SkinDef>)Nothing);
+            HookEndpointManager.Remove(RoR2_SkinDef_Awake, (Action<Action<SkinDef>, SkinDef>)Nothing);
         }
 
         private static void AddCrocoBodyAcridBowtieSkinSkin()
